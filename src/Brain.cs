@@ -505,7 +505,7 @@ public class Brain : MonoBehaviour
     }
     void CheckForSpeedBoost()
     {
-        if (ownerCat.equippedSkin.skillType == SkinController.SkillType.SPEEDBOOST)
+        if (ownerCat.equippedSkin.skillType == SkinController.SkillType.SPEED)
         {
             randomRun = Random.Range(0, 10);
             if (randomRun < 3)
