@@ -135,6 +135,7 @@ public static class Program
             selector.defaultSkinAnim = card.bodyAnimation;
             selectorObject.SetActive(true);
         }
+        go.SetActive(true);
         return card;
     }
 
@@ -146,7 +147,6 @@ public static class Program
     public static Cat BuildCat(string name, Vector3 position, bool isPlayer)
     {
         GameObject go = Inactive(name);
-        go.transform.position = position;
         go.AddComponent<Rigidbody>();
         Cat cat = go.AddComponent<Cat>();
         cat.catName = name;
@@ -182,6 +182,7 @@ public static class Program
         cat.armorHitParticle2 = Add<ParticleSystem>("ArmorHit2", go.transform);
         if (isPlayer) BuildPlayerControls(go.AddComponent<PlayerController>(), cat);
         else go.AddComponent<Brain>().movementDecisionRate = 1f;
+        go.transform.position = position;
         go.SetActive(true);
         return cat;
     }
