@@ -18,7 +18,7 @@ public static class Program
 
     public static void Main()
     {
-        UnityEngine.Random.InitState(1);
+        UnityEngine.Random.InitState(3);
         Engine.Reset();
         GameLoad load = StartGame();
         for (int i = 0; i < 100 && PlayerController.Instance == null; i++)

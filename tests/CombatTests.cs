@@ -52,11 +52,12 @@ public class CombatTests
 
         rival.hasArmor = false;
         rival.isSpinning = true;
-        rival.transform.position = new Vector3(0.9f, -0.9f, 0);
         World.Run(1f);
+        rival.transform.position = new Vector3(0.9f, -0.9f, 0);
         player.Attack();
         World.Run(0.1f);
         Assert.Equal(100f, rival.health);
+        Assert.True(rival.isPlayingPushEffect);
     }
 
     [Fact]
