@@ -123,8 +123,9 @@ public static class Program
         card.adWatchButton = Child("WatchAd", t);
         card.chooseColorPanel = Child("ChooseColor", t);
         card.progressText = Add<Text>("ProgressText", t);
-        card.miniSkillIcon = Add<Image>("SkillIcon", new GameObject("SkillIconParent", typeof(RectTransform)).transform);
-        card.miniSkillIcon.transform.parent.parent = t;
+        Transform iconParent = new GameObject("SkillIconParent", typeof(RectTransform)).transform;
+        iconParent.parent = t;
+        card.miniSkillIcon = Add<Image>("SkillIcon", iconParent);
         card.bodyAnimation = Add<SkeletonGraphic>("Body", t);
         if (card.isDefaultSkin)
         {
@@ -258,7 +259,7 @@ public static class Program
         return go;
     }
 
-    static T Add<T>(string name, Transform parent = null) where T : Component => Child(name, parent).AddComponent<T>();
+    public static T Add<T>(string name, Transform parent = null) where T : Component => Child(name, parent).AddComponent<T>();
 
     static Collider AddCollider(GameObject go, float radius, bool isTrigger)
     {

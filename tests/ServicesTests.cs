@@ -285,7 +285,7 @@ public class ServicesTests
     [Fact]
     public void FpsCounterAveragesAndResets()
     {
-        FPSCounter counter = Build<FPSCounter>(f => World.Make<Text>("Label", f.transform));
+        FPSCounter counter = Build<FPSCounter>(f => Program.Add<Text>("Label", f.transform));
         Text label = counter.transform.GetChild(0).GetComponent<Text>();
         World.Run(0.2f, 0.02f);
         Assert.Equal("Avg: 20.0 ms (50 fps) Frame: 13.0 ms (77 fps)", label.text);
@@ -318,9 +318,9 @@ public class ServicesTests
     {
         CrossTest cross = Build<CrossTest>(c =>
         {
-            c.ResultText = World.Make<Text>("Result");
-            c.SendButton = World.Make<Button>("Send");
-            c.AdvertisementIdInput = World.Make<InputField>("AdId");
+            c.ResultText = Program.Add<Text>("Result");
+            c.SendButton = Program.Add<Button>("Send");
+            c.AdvertisementIdInput = Program.Add<InputField>("AdId");
         });
         World.Run(World.Frame);
         cross.AddRequest("old");

@@ -12,7 +12,7 @@ public class SkinTests
     [Fact]
     public void SaveIsEncryptedAndReadBackByTheNextStart()
     {
-        string printed = World.Printed(() => World.Make<SaveManager>("SaveManager"));
+        string printed = World.Printed(() => Program.Add<SaveManager>("SaveManager"));
         Assert.Contains("No save file found", printed);
         SaveManager save = SaveManager.Instance;
         save.SetBestScore(42);
@@ -27,7 +27,7 @@ public class SkinTests
 
         Engine.Reset();
         PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-        SaveState state = World.Make<SaveManager>("SaveManager").state;
+        SaveState state = Program.Add<SaveManager>("SaveManager").state;
         Assert.Equal(42, state.bestScore);
         Assert.Equal(7, state.bestKill);
         Assert.Equal("spin", state.equippedSkinName);
@@ -47,7 +47,7 @@ public class SkinTests
         Assert.Throws<CryptographicException>(() => Helper.Decrypt(Convert.ToBase64String(new byte[12])));
 
         PlayerPrefs.SetString("save", sealedText);
-        Assert.Null(World.Make<SaveManager>("SaveManager").state);
+        Assert.Null(Program.Add<SaveManager>("SaveManager").state);
     }
 
     static List<SkinController> OpenSkinScreen()
@@ -193,7 +193,7 @@ public class SkinTests
         GameObject button = new GameObject("PlayButton");
         button.SetActive(false);
         button.transform.localScale = new Vector3(2, 2, 1);
-        SkeletonGraphic skeleton = World.Make<SkeletonGraphic>("Skeleton", button.transform);
+        SkeletonGraphic skeleton = Program.Add<SkeletonGraphic>("Skeleton", button.transform);
         skeleton.slotNames = new[] { "play_button_top", "play_button_bside2", "play_button_bside", "play_button_b1", "play_button_b0" };
         ClickedSpineButtonAnim anim = button.AddComponent<ClickedSpineButtonAnim>();
         anim.scaleFactor = 0.9f;

@@ -56,11 +56,4 @@ static class World
         finally { Console.SetOut(before); }
         return printed.ToString();
     }
-
-    public static T Make<T>(string name, Transform parent = null) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent;
-        return go.AddComponent<T>();
-    }
 }

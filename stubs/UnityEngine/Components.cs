@@ -103,7 +103,7 @@ namespace UnityEngine
 		/// <summary>From the active render texture, else from what the screen shows (black when nothing).</summary>
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
-			Texture2D from = RenderTexture.active != null ? RenderTexture.active.texture : Engine.ScreenImage;
+			Texture2D from = Graphics.Target;
 			for (int y = 0; y < (int)source.height; y++)
 				for (int x = 0; x < (int)source.width; x++)
 					SetPixel(destX + x, destY + y, from == null ? Color.black : from.GetPixel((int)source.x + x, (int)source.y + y));
