@@ -115,14 +115,16 @@ public static class Program
         card.equipButton = Child("Equip", t);
         card.equippedArea = Child("EquippedArea", t);
         card.equippedTextImage = Child("EquippedText", t);
-        card.progressPanel = Child("Progress", t);
-        card.facebookButton = Child("Facebook", t);
-        card.twitterButton = Child("Twitter", t);
-        card.youtubeButton = Child("Youtube", t);
-        card.instagramButton = Child("Instagram", t);
-        card.adWatchButton = Child("WatchAd", t);
+        // The progress panel and the route buttons sit inside the locked panel and go with it.
+        Transform locked = card.lockedPanel.transform;
+        card.progressPanel = Child("Progress", locked);
+        card.facebookButton = Child("Facebook", locked);
+        card.twitterButton = Child("Twitter", locked);
+        card.youtubeButton = Child("Youtube", locked);
+        card.instagramButton = Child("Instagram", locked);
+        card.adWatchButton = Child("WatchAd", locked);
         card.chooseColorPanel = Child("ChooseColor", t);
-        card.progressText = Add<Text>("ProgressText", t);
+        card.progressText = Add<Text>("ProgressText", card.progressPanel.transform);
         Transform iconParent = new GameObject("SkillIconParent", typeof(RectTransform)).transform;
         iconParent.parent = t;
         card.miniSkillIcon = Add<Image>("SkillIcon", iconParent);

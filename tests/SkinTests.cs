@@ -78,6 +78,8 @@ public class SkinTests
         Assert.Equal(0f, health.bodyAnimation.AnimationState.TimeScale);
         Assert.True(spin.facebookButton.activeSelf && !spin.twitterButton.activeSelf && !spin.progressPanel.activeSelf);
         Assert.False(spin.progressText.gameObject.activeSelf);
+        Assert.All(new[] { speed.progressPanel, speed.facebookButton, speed.twitterButton, speed.youtubeButton, speed.instagramButton, speed.adWatchButton },
+            part => Assert.False(part.activeInHierarchy));
 
         speed.equipSkin();
         Assert.True(speed.equippedArea.activeSelf && speed.equippedTextImage.activeSelf && speed.chooseColorPanel.activeSelf);
@@ -91,6 +93,8 @@ public class SkinTests
         Assert.True(speed.equipButton.activeSelf && !speed.equippedArea.activeSelf && !speed.chooseColorPanel.activeSelf);
         Assert.Equal(1f, speed.GetComponent<RectTransform>().localScale.x);
         Assert.True(spin.lockedPanel.activeSelf && spin.facebookButton.activeSelf);
+        World.Printed(spin.doSkinActionWeb);
+        Assert.False(spin.facebookButton.activeInHierarchy);
     }
 
     [Fact]
