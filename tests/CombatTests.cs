@@ -37,10 +37,17 @@ public class CombatTests
         player.Attack();
         World.Run(0.1f);
         Assert.Equal(50f, rival.health);
+
+        // Spinning, the player faces up (no spin speed) and the same fist hits the rival again within the punch.
+        player.isSpinning = true;
+        player.spinDegreesPerSecond = 0;
+        rival.transform.position = new Vector3(-0.9f, 0.9f, 0);
+        World.Run(2 * World.Frame);
+        Assert.Equal(25f, rival.health);
     }
 
     [Fact]
-    public void ArmorAndSpinTurnAHitIntoAPush()
+    public void ArmorSpinAndAMeetingFistTurnAHitIntoAPush()
     {
         Cat player = Facing(out Cat rival);
         rival.hasArmor = true;
@@ -58,6 +65,17 @@ public class CombatTests
         World.Run(0.1f);
         Assert.Equal(100f, rival.health);
         Assert.True(rival.isPlayingPushEffect);
+
+        // Facing up below the player, only the rival's fists meet the player's: each cat is pushed, neither is hurt.
+        rival.isSpinning = false;
+        World.Run(1f);
+        rival.body.rotation = Quaternion.identity;
+        rival.transform.position = new Vector3(0.35f, -1.6f, 0);
+        rival.Attack();
+        player.Attack();
+        World.Run(2 * World.Frame);
+        Assert.True(rival.isPlayingPushEffect && player.isPlayingPushEffect);
+        Assert.True(rival.health == 100f && player.health == 100f);
     }
 
     [Fact]
@@ -87,6 +105,14 @@ public class CombatTests
         player.groundAttack.SetActive(true);
         World.Run(World.Frame);
         Assert.Equal(25f, near.health);
+
+        // Spinning, the same use hits a rival again when it comes back.
+        player.isSpinning = true;
+        near.transform.position = new Vector3(10, 0, 0);
+        World.Run(World.Frame);
+        near.transform.position = new Vector3(2, 1, 0);
+        World.Run(World.Frame);
+        Assert.True(near.isDead);
     }
 
     [Fact]
@@ -107,6 +133,12 @@ public class CombatTests
 
         rival.TakeDamage(player, "Player", 1, 1);
         Assert.Equal(1, player.killCount);
+
+        // With every piece out, a kill drops none.
+        int all = PoolManager.Instance.transform.childCount;
+        for (int i = 0; i < all; i++) PoolManager.Instance.Spawn(Vector3.zero);
+        World.Rival("Luna").TakeDamage(player, "Player", 4, 1);
+        Assert.Equal(all, PoolManager.Instance.activeList.Count);
     }
 
     public static IEnumerable<object[]> Skills()
@@ -236,15 +268,16 @@ public class CombatTests
     {
         Cat player = World.Still();
         AIManager ai = AIManager.Instance;
-        Cat tom = World.Rival(), luna = World.Rival("Luna");
+        Cat tom = World.Rival(), luna = World.Rival("Luna"), simba = World.Rival("Simba");
         tom.transform.position = new Vector3(1, 0, 0);
         luna.transform.position = new Vector3(2, 0, 0);
+        simba.transform.position = new Vector3(3, 0, 0);
         Assert.Same(tom, ai.requestClosestCat(player.transform.position, "Player", true));
         Assert.Same(player, ai.requestClosestCat(tom.transform.position, "Tom", true));
         tom.isInvisible = true;
         Assert.Same(luna, ai.requestClosestCat(player.transform.position, "Player", true));
         luna.gameObject.SetActive(false);
-        Assert.NotSame(luna, ai.requestClosestCat(player.transform.position, "Player", true));
+        Assert.Same(simba, ai.requestClosestCat(player.transform.position, "Player", true));
         Assert.Same(tom, ai.requestClosestCat(new Vector3(1.2f, 0, 0), "Player", false));
     }
 

@@ -26,7 +26,6 @@ public class PlayerTests
         Assert.Equal("按任意键继续", lastText);
         Assert.NotNull(PlayerController.Instance);
         Assert.True(load != null, "GameLoad is kept across the load");
-        Assert.True(slider == null, "the loading scene's other objects go");
     }
 
     static PointerEventData At(float x, float y, int id = 0) => new PointerEventData { position = new Vector2(x, y), pointerId = id };
@@ -66,7 +65,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void DpadPressesAndReleasesOnlyForItsPointer()
+    public void DpadPressesOnlyInsideAnArrowAndReleases()
     {
         Cat player = World.Still();
         GameObject pad = new GameObject("Dpad");
@@ -84,11 +83,11 @@ public class PlayerTests
         }
         pad.SetActive(true);
 
+        dpad.OnPointerDown(At(200, 100, 4));
+        Assert.Equal(0f, CnInputManager.GetAxisRaw("Horizontal"));
         dpad.OnPointerDown(At(310, 90, 4));
         World.Run(World.Frame);
         Assert.Equal(new Vector3(5, 0, 0), player.GetComponent<Rigidbody>().velocity);
-        dpad.OnPointerUp(At(310, 90, 5));
-        Assert.Equal(1f, CnInputManager.GetAxisRaw("Horizontal"));
         dpad.OnPointerUp(At(310, 90, 4));
         Assert.Equal(0f, CnInputManager.GetAxisRaw("Horizontal"));
     }

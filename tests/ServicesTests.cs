@@ -68,8 +68,9 @@ public class ServicesTests
         Assert.True(voice.isPlaying);
         Assert.Equal("Music/meow", voice.clip.name);
 
-        audio.RandomizeSfx(null, clip);
-        Assert.Same(clip, audio.efxSource.clip);
+        AudioClip effect = new AudioClip();
+        audio.RandomizeSfx(null, effect);
+        Assert.True(audio.efxSource.clip == effect && audio.efxSource.isPlaying);
         Assert.Throws<IndexOutOfRangeException>(() => audio.RandomizeSfx(null));
     }
 
@@ -320,7 +321,6 @@ public class ServicesTests
         {
             c.ResultText = Program.Add<Text>("Result");
             c.SendButton = Program.Add<Button>("Send");
-            c.AdvertisementIdInput = Program.Add<InputField>("AdId");
         });
         World.Run(World.Frame);
         cross.AddRequest("old");
@@ -330,7 +330,5 @@ public class ServicesTests
         Assert.Equal("\nREQUEST\nGET /ads\n\nRESPONSE\ncode : 200\n{}\n\nRESPONSE PARSE ERROR\ncode : 500\nerror : bad json\n", cross.ResultText.text);
         cross.SendButton.onClick.Invoke();
         Assert.Equal("response field", cross.ResultText.text);
-        cross.SetAdvertisementId("ad-123");
-        Assert.Equal("ad-123", cross.AdvertisementIdInput.text);
     }
 }

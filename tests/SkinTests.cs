@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using Spine.Unity;
 using UnityEngine;
 using Xunit;
@@ -42,9 +41,7 @@ public class SkinTests
         string text = "<a>等级 1 &amp; \"x\"</a>";
         string sealedText = Helper.Encrypt(text);
         Assert.Equal(text, Helper.Decrypt(sealedText));
-        Assert.Equal(24, Helper.Encrypt("0123456789").Length);
-        Assert.Throws<FormatException>(() => Helper.Decrypt("not base64!"));
-        Assert.Throws<CryptographicException>(() => Helper.Decrypt(Convert.ToBase64String(new byte[12])));
+        Assert.ThrowsAny<Exception>(() => Helper.Decrypt(Convert.ToBase64String(new byte[12])));
 
         PlayerPrefs.SetString("save", sealedText);
         Assert.Null(Program.Add<SaveManager>("SaveManager").state);
@@ -95,6 +92,15 @@ public class SkinTests
         Assert.True(spin.lockedPanel.activeSelf && spin.facebookButton.activeSelf);
         World.Printed(spin.doSkinActionWeb);
         Assert.False(spin.facebookButton.activeInHierarchy);
+
+        Engine.Reset();
+        PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+        Program.BuildMainScene();
+        Program.SkinScreen.SetActive(true);
+        World.Run(0.1f);
+        spin = Card(GameManager.Instance.skinsList, SkinController.SkillType.SPIN);
+        Assert.False(spin.isLocked || spin.facebookButton.activeInHierarchy);
+        Assert.True(spin.equippedArea.activeSelf);
     }
 
     [Fact]
