@@ -222,7 +222,7 @@ public static class Program
         {
             if (!player.isDead && frame % (int)fps == 1)
             {
-                Vector3 target = player.nearestCat != null && Vector3.Distance(player.nearestCat.transform.position, player.transform.position) < 6 || PoolManager.Instance.activeList.Count == 0
+                Vector3 target = player.nearestCat != null && (Vector3.Distance(player.nearestCat.transform.position, player.transform.position) < 6 || PoolManager.Instance.activeList.Count == 0)
                     ? player.nearestCat.transform.position
                     : AIManager.Instance.requestClosestBoostPiece(player.transform.position);
                 Vector2 toward = target - player.transform.position;

@@ -41,18 +41,17 @@ public class AIManager : MonoBehaviour
     public Cat requestClosestCat(Vector3 myPosition, string myName, bool isCat)
     {
         // Needs at least two cats. The opposite of cats[0] and cats[1] seeds the search, and an
-        // invisible seed becomes null at distance 100, so a visible cat at 100 or farther is never
-        // chosen.
+        // invisible or inactive seed becomes null at the largest distance, so any other cat beats it.
         if (isCat)
         {
             // Checking the first cat in the list to see if it's my name or not
 
             if (myName == cats[0].catName)
             {
-                if (cats[1].isInvisible)
+                if (cats[1].isInvisible || !cats[1].gameObject.activeSelf)
                 {
                     nearestCat = null;
-                    nearestDistance = 100;
+                    nearestDistance = float.MaxValue;
                 }
                 else
                 {
@@ -63,10 +62,10 @@ public class AIManager : MonoBehaviour
             }
             else
             {
-                if (cats[0].isInvisible)
+                if (cats[0].isInvisible || !cats[0].gameObject.activeSelf)
                 {
                     nearestCat = null;
-                    nearestDistance = 100;
+                    nearestDistance = float.MaxValue;
                 }
                 else
                 {
@@ -76,8 +75,7 @@ public class AIManager : MonoBehaviour
                 }
             }
 
-            // Starts at 1, so cats[0] is only considered as the seed, and the seed is not checked
-            // for being active.
+            // Starts at 1, so cats[0] is only considered as the seed.
             for (int i = 1; i < cats.Count; i++)
             {
                 if (cats[i].catName != myName && cats[i].gameObject.activeSelf)
@@ -93,9 +91,9 @@ public class AIManager : MonoBehaviour
         }
         else
         {
-            // Without isCat, cats[0] is the seed and may be returned even when inactive.
-            nearestCat = cats[0];
-            nearestDistance = Vector3.Distance(cats[0].transform.position, myPosition);
+            // Without isCat, cats[0] is the seed; an inactive seed becomes null at the largest distance.
+            nearestCat = cats[0].gameObject.activeSelf ? cats[0] : null;
+            nearestDistance = nearestCat != null ? Vector3.Distance(cats[0].transform.position, myPosition) : float.MaxValue;
             for (int i = 1; i < cats.Count; i++)
             {
                 if (cats[i].gameObject.activeSelf)

@@ -30,6 +30,7 @@ public class AdManagerASC : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(instance.gameObject);
+            instance = this;
         }
         else if (instance == null)
         {
@@ -64,24 +65,23 @@ public class AdManagerASC : MonoBehaviour
             case VideoEvent.AddCount:
                 ShowVideo((bool complete) =>
                 {
-                    // Both flags get the same value, so on completion both read true and on
-                    // failure both read false.
+                    // On completion the success flag reads true, on failure the failure flag does.
                     SucceedAddCountCall = complete;
-                    FauilAddCountCall = complete;
+                    FauilAddCountCall = !complete;
                 });
                 break;
             case VideoEvent.ContinueGame:
                 ShowVideo((bool complete) =>
                 {
                     SucceedContinueGameCall = complete;
-                    FauilContinueGameCall = complete;
+                    FauilContinueGameCall = !complete;
                 });
                 break;
             case VideoEvent.NewColorCar:
                 ShowVideo((bool complete) =>
                 {
                     SucceedNewColorCarCall = complete;
-                    FauilNewColorCarCall = complete;
+                    FauilNewColorCarCall = !complete;
                 });
                 break;
         }

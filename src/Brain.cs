@@ -106,9 +106,10 @@ public class Brain : MonoBehaviour
                         }
                     case AIState.Targetting:
                         {
-                            // nearestCat is read here without a null check before TargetAI gets a
-                            // chance to test it.
-                            TargetAI(ownerCat.nearestCat.transform.position - ownerCat.transform.position);
+                            // With no nearest cat, as when raging or invisible forces this state,
+                            // there is nothing to aim at.
+                            if (ownerCat.nearestCat != null)
+                                TargetAI(ownerCat.nearestCat.transform.position - ownerCat.transform.position);
                             if (ownerCat.isRaging || ownerCat.isInvisible)
                             {
                                 // Setting the timer to 2 re-targets on the next frame while raging
@@ -476,9 +477,8 @@ public class Brain : MonoBehaviour
                 {
                     ownerCat.Attack();
                 }
-                // Can attack a second time in the same call, and reads nearestCat without a null
-                // check.
-                if (ownerCat.isInvisible && ownerCat.invisibleTimer > 1 && Vector2.Distance(ownerCat.nearestCat.transform.position, transform.position) < 5)
+                // Can attack a second time in the same call, once a nearest cat is still there.
+                if (ownerCat.isInvisible && ownerCat.invisibleTimer > 1 && ownerCat.nearestCat != null && Vector2.Distance(ownerCat.nearestCat.transform.position, transform.position) < 5)
                 {
                     ownerCat.Attack();
                 }

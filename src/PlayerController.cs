@@ -265,9 +265,9 @@ public class PlayerController : MonoBehaviour
 
         if (playerCat.isRaging)
         {
-            // While raging, turning is smoothed: direction eases toward the input at deltaTime * 5
-            // per frame, so a reversal takes several frames.
-            direction = Vector2.Lerp(direction, new Vector2(horizontalMovement, verticalMovement), Time.deltaTime * rotateSpeed);
+            // While raging, turning is smoothed: direction eases toward the unit input at deltaTime * 5
+            // per frame, so a reversal or a stop takes several frames.
+            direction = Vector2.Lerp(direction, new Vector2(horizontalMovement, verticalMovement).normalized, Time.deltaTime * rotateSpeed);
         }
         else
         {
@@ -275,8 +275,9 @@ public class PlayerController : MonoBehaviour
         }
 
 
-        // A zero vector stays zero. Diagonal input becomes as fast as straight input.
-        direction.Normalize();
+        // A zero vector stays zero. Diagonal input becomes as fast as straight input. The eased
+        // direction while raging keeps its length, so it can slow down and pass through zero.
+        if (!playerCat.isRaging) direction.Normalize();
 
 		if (direction != Vector2.zero)
         {

@@ -78,7 +78,7 @@ public class SocialPlatformsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Nothing is sent unless the player is signed in.
+    /// Nothing is sent unless the player is signed in; the callback gets false then.
     /// </summary>
     public void SendHighscore(int score , Action<bool> callback = null)
     {
@@ -86,8 +86,12 @@ public class SocialPlatformsManager : MonoBehaviour {
         {
             Social.ReportScore(score, scoreLeaderboardID, (bool a) =>
             {
+                if (callback != null)
+                    callback(a);
             });
         }
+        else if (callback != null)
+            callback(false);
     }
 
     public void SendBestSurviveTime(int surviveTime, Action<bool> callback = null)
@@ -96,8 +100,12 @@ public class SocialPlatformsManager : MonoBehaviour {
         {
             Social.ReportScore(surviveTime, surviveTimeLeaderboardID, (bool a) =>
             {
+                if (callback != null)
+                    callback(a);
             });
         }
+        else if (callback != null)
+            callback(false);
     }
 
     public void SendKillCount(int killCount, Action<bool> callback = null)
@@ -106,8 +114,12 @@ public class SocialPlatformsManager : MonoBehaviour {
         {
             Social.ReportScore(killCount, killCountboardID, (bool a) =>
             {
+                if (callback != null)
+                    callback(a);
             });
         }
+        else if (callback != null)
+            callback(false);
     }
 
     public void SendMaxCombo(int maxCombo, Action<bool> callback = null)
@@ -116,8 +128,12 @@ public class SocialPlatformsManager : MonoBehaviour {
         {
             Social.ReportScore(maxCombo, maxComboboardID, (bool a) =>
             {
+                if (callback != null)
+                    callback(a);
             });
         }
+        else if (callback != null)
+            callback(false);
     }
 
     public void ShowLeaderboard()

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -248,6 +250,15 @@ public class CombatTests
         Brain brain = Computer(cat, new Vector3(0, 5, 0));
         World.Run(0.3f);
         Assert.True(brain.newDirection.y > 0.9f);
+
+        // With every other cat invisible there is no target, and the brain still steers without an error.
+        foreach (Cat other in AIManager.Instance.cats) other.isInvisible = true;
+        TextWriter before = Console.Error;
+        StringWriter errors = new StringWriter();
+        Console.SetError(errors);
+        World.Run(0.5f);
+        Console.SetError(before);
+        Assert.Equal("", errors.ToString());
     }
 
     [Fact]
@@ -279,6 +290,11 @@ public class CombatTests
         luna.gameObject.SetActive(false);
         Assert.Same(simba, ai.requestClosestCat(player.transform.position, "Player", true));
         Assert.Same(tom, ai.requestClosestCat(new Vector3(1.2f, 0, 0), "Player", false));
+
+        // An inactive seed is never the answer.
+        tom.isInvisible = false;
+        tom.gameObject.SetActive(false);
+        Assert.Same(simba, ai.requestClosestCat(player.transform.position, "Player", true));
     }
 
     [Fact]

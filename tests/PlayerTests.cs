@@ -50,6 +50,18 @@ public class PlayerTests
         World.Run(World.Frame);
         Assert.Equal(Vector3.zero, player.GetComponent<Rigidbody>().velocity);
         Assert.Equal(Vector3.up, player.body.up);
+
+        // Raging eases the turn, but a reversed or released stick still reverses or stops the cat.
+        stick.OnPointerDown(At(100, 100));
+        stick.OnDrag(At(100, 200));
+        World.Run(World.Frame);
+        player.isRaging = true;
+        stick.OnDrag(At(100, 0));
+        World.Run(1f);
+        Assert.True(player.GetComponent<Rigidbody>().velocity.y < -4.5f);
+        stick.OnPointerUp(At(100, 0));
+        World.Run(1f);
+        Assert.True(player.GetComponent<Rigidbody>().velocity.magnitude < 0.5f);
     }
 
     [Fact]

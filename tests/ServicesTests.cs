@@ -75,19 +75,20 @@ public class ServicesTests
     }
 
     [Fact]
-    public void RewardedVideoSetsBothFlagsOfItsEvent()
+    public void RewardedVideoSetsTheSuccessOrTheFailureFlagOfItsEvent()
     {
         World.MainScene();
         AdManagerASC ads = AdManagerASC.Instance;
         ads.ShowVideoEvent(VideoEvent.AddCount);
-        Assert.True(AdManagerASC.SucceedAddCountCall && AdManagerASC.FauilAddCountCall);
+        Assert.True(AdManagerASC.SucceedAddCountCall && !AdManagerASC.FauilAddCountCall);
         ads.ShowVideoEvent(VideoEvent.NewColorCar);
-        Assert.True(AdManagerASC.SucceedNewColorCarCall && AdManagerASC.FauilNewColorCarCall);
-        AdManagerASC.SucceedContinueGameCall = AdManagerASC.FauilContinueGameCall = true;
+        Assert.True(AdManagerASC.SucceedNewColorCarCall && !AdManagerASC.FauilNewColorCarCall);
+        AdManagerASC.SucceedContinueGameCall = true;
         SdkSystem.Instance.videoWatchedToEnd = false;
         ads.ShowVideoEvent(VideoEvent.ContinueGame);
-        Assert.False(AdManagerASC.SucceedContinueGameCall || AdManagerASC.FauilContinueGameCall);
+        Assert.True(!AdManagerASC.SucceedContinueGameCall && AdManagerASC.FauilContinueGameCall);
         Assert.Equal("", World.Printed(() => ads.ShowVideoEvent(VideoEvent.None)));
+        Assert.Same(Build<AdManagerASC>(), AdManagerASC.Instance);
     }
 
     [Fact]

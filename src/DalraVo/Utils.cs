@@ -145,7 +145,7 @@ namespace DalraVo
 			youtubePageOpening = true;
 			Application.OpenURL("http://www.youtube.com/examplestudio");
 
-			yield return new WaitForSeconds(1f);
+			yield return new WaitForSecondsRealtime(1f);
 
 			yield return null;
 			youtubePageOpening = false;
@@ -158,7 +158,7 @@ namespace DalraVo
 
 			Application.OpenURL(instagramAppURL);
 
-			yield return new WaitForSeconds(1f);
+			yield return new WaitForSecondsRealtime(1f);
 
 			if (leftApp2)
 			{

@@ -22,6 +22,8 @@ namespace UnityEngine
 			this = m > 1e-5f ? this / m : zero;
 		}
 
+		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
+
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
 		public static float Angle(Vector2 from, Vector2 to)
