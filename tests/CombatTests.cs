@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -253,12 +251,7 @@ public class CombatTests
 
         // With every other cat invisible there is no target, and the brain still steers without an error.
         foreach (Cat other in AIManager.Instance.cats) other.isInvisible = true;
-        TextWriter before = Console.Error;
-        StringWriter errors = new StringWriter();
-        Console.SetError(errors);
-        World.Run(0.5f);
-        Console.SetError(before);
-        Assert.Equal("", errors.ToString());
+        Assert.Equal("", World.Printed(() => World.Run(0.5f)));
     }
 
     [Fact]

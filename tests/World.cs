@@ -47,13 +47,15 @@ static class World
         for (int i = 0; i < Math.Round(seconds / frame); i++) Engine.Step(frame);
     }
 
+    /// <summary>What the action printed, errors that the engine logs among it.</summary>
     public static string Printed(Action action)
     {
-        TextWriter before = Console.Out;
+        TextWriter before = Console.Out, beforeErrors = Console.Error;
         StringWriter printed = new StringWriter();
         Console.SetOut(printed);
+        Console.SetError(printed);
         try { action(); }
-        finally { Console.SetOut(before); }
+        finally { Console.SetOut(before); Console.SetError(beforeErrors); }
         return printed.ToString();
     }
 }
