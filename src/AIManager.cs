@@ -124,13 +124,13 @@ public class AIManager : MonoBehaviour
         if (actives.Count > 0)
         {
             nearestBoostPiece = actives[0].position;
-            nearestDistance1 = Vector2.Distance(actives[0].transform.position, catPosition);
+            nearestDistance1 = Vector2.Distance(actives[0].position, catPosition);
             for (int i = 1; i < actives.Count; i++)
             {
-                if (Vector2.Distance(actives[i].transform.position, catPosition) < nearestDistance1)
+                if (Vector2.Distance(actives[i].position, catPosition) < nearestDistance1)
                 {
                     nearestBoostPiece = actives[i].position;
-                    nearestDistance1 = Vector2.Distance(actives[i].transform.position, catPosition);
+                    nearestDistance1 = Vector2.Distance(actives[i].position, catPosition);
                 }
             }
         }

@@ -34,7 +34,7 @@ public class AdManagerASC : MonoBehaviour
         }
         else if (instance == null)
         {
-            instance = FindObjectOfType<AdManagerASC>().GetComponent<AdManagerASC>();
+            instance = FindObjectOfType<AdManagerASC>();
 
             if (instance == null)
             {

@@ -150,11 +150,11 @@ public class Brain : MonoBehaviour
                     {
                         if (Vector3.Cross(direction, newDirection).z > 0)
                         {
-                            direction -= (Vector2)ownerCat.body.transform.right * (1 / ownerCat.rotationSpeed);
+                            direction -= (Vector2)ownerCat.body.right * (1 / ownerCat.rotationSpeed);
                         }
                         else
                         {
-                            direction += (Vector2)ownerCat.body.transform.right * (1 / ownerCat.rotationSpeed);
+                            direction += (Vector2)ownerCat.body.right * (1 / ownerCat.rotationSpeed);
                         }
                     }
                     else
@@ -199,7 +199,7 @@ public class Brain : MonoBehaviour
         {
             // The && binds before ||, so lastDirection updates when neither attacking nor dashing,
             // or whenever raging.
-            if ((!ownerCat.isAttacking && !ownerCat.isInDashUltimate || ownerCat.isRaging))
+            if (!ownerCat.isAttacking && !ownerCat.isInDashUltimate || ownerCat.isRaging)
             {
                 lastDirection = direction;
             }

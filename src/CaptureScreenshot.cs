@@ -54,7 +54,7 @@ public class CaptureScreenshot : MonoBehaviour
 		yield return new WaitForSeconds(0.1f);
 		// Scales the logo and padding to the screen; a 1920-wide screen with a 1280 reference
 		// gives 1.5, so 40 px of padding becomes 60.
-		float scale = (float)Screen.width / cs.referenceResolution.x;
+		float scale = Screen.width / cs.referenceResolution.x;
 		iconPaddingX = (int)(iconPaddingX * scale);
 		iconPaddingY = (int)(iconPaddingY * scale);
 
@@ -90,9 +90,6 @@ public class CaptureScreenshot : MonoBehaviour
 		{
 			Destroy(screenshotWithLogoTexture);
 		}
-		int width = Screen.width;
-		int height = Screen.height;
-
 		screenshotWithLogoTexture = new Texture2D(screenshotTexture.width, screenshotTexture.height, TextureFormat.RGB24, false);
 
 		screenshotWithLogoTexture.SetPixels(screenshotTexture.GetPixels());
@@ -102,13 +99,9 @@ public class CaptureScreenshot : MonoBehaviour
 		// TakeScreenshot before each call.
 		Destroy(screenshotTexture);
 
-		int x = 0;
-		int y = 0;
-		x = 0;
-		for (; x < iconPixels.Length; x++)
+		for (int x = 0; x < iconPixels.Length; x++)
 		{
-			y = 0;
-			for (; y < iconPixels[x].Length; y++)
+			for (int y = 0; y < iconPixels[x].Length; y++)
 			{
 				// Blends each icon pixel over the screenshot by its alpha, so an alpha of 0 keeps
 				// the screenshot and 1 replaces it.

@@ -10,16 +10,11 @@ public class FPSCounter : MonoBehaviour
     float avgFps;
     float frameMSec;
     float frameFps;
-    int width;
-    int height;
     int frameCount;
     string text;
 
     private void Awake()
     {
-        width = Screen.width;
-        height = Screen.height;
-
         // Needs a Text component on the first child.
         fpsText = transform.GetChild(0).GetComponent<Text>();
     }

@@ -74,7 +74,6 @@ public class GameLoad : MonoBehaviour
         if (s.name == "Main")
         {
             SceneManager.sceneLoaded -= loadedEve;
-            return;
         }
     }
 }

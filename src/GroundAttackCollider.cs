@@ -43,7 +43,7 @@ public class GroundAttackCollider : MonoBehaviour
 
         collidedCatList.Add(collidedCat);
 			
-		if (collidedCat.isSpinning || collidedCat.hasArmor || collidedCat.isSpinning)
+		if (collidedCat.isSpinning || collidedCat.hasArmor)
 		{
 			if (collidedCat.hasArmor)
 			{

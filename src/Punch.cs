@@ -39,7 +39,7 @@ public class Punch : MonoBehaviour
 
             collidedCatList.Add(collidedCat);
 			
-			if (collidedCat.isSpinning || collidedCat.hasArmor || collidedCat.isSpinning)
+			if (collidedCat.isSpinning || collidedCat.hasArmor)
 			{
 				if (collidedCat.hasArmor)
 				{

@@ -33,7 +33,7 @@ public class SaveManager : MonoBehaviour
 
 	public void Save()
 	{
-		PlayerPrefs.SetString("save", (Helper.Encrypt(Helper.Serialize<SaveState>(state))));
+		PlayerPrefs.SetString("save", Helper.Encrypt(Helper.Serialize<SaveState>(state)));
 	}
 
 	public void Load()

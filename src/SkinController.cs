@@ -145,7 +145,7 @@ public class SkinController : MonoBehaviour
         skillIconSequence = DOTween.Sequence()
                                 .Append(miniSkillIconParentRectTransform.DOScale(1.2f, 0.15f))
                                 .Join(miniSkillIcon.DOFade(1f, 0.15f))
-                                .SetDelay(0.3f).SetLoops(-1, LoopType.Yoyo); ;
+                                .SetDelay(0.3f).SetLoops(-1, LoopType.Yoyo);
     }
 
     private void OnDisable()

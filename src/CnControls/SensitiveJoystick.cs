@@ -19,8 +19,8 @@ namespace CnControls
 			// The curve is applied to the magnitude and the sign is put back, so one curve serves
 			// both directions. The default curve is linear.
 			var ySign = Mathf.Sign(y);
-			HorizintalAxis.Value = xSign*SensitivityCurve.Evaluate(xSign*x);;
-			VerticalAxis.Value = ySign*SensitivityCurve.Evaluate(ySign*y);;
+			HorizintalAxis.Value = xSign*SensitivityCurve.Evaluate(xSign*x);
+			VerticalAxis.Value = ySign*SensitivityCurve.Evaluate(ySign*y);
 		}
 	}
 }
