@@ -55,8 +55,8 @@ public class Brain : MonoBehaviour
     {
         ownerCat = GetComponent<Cat>();
         rb2D = GetComponent<Rigidbody>();
-        velocity = new Vector2(0, 0);
-        direction = new Vector2(0, 0);
+        velocity = Vector2.zero;
+        direction = Vector2.zero;
         lastDirection = Vector2.up;
     }
 
@@ -71,7 +71,7 @@ public class Brain : MonoBehaviour
 		isRotating = false;
 		state = AIState.Idle;
 		direction = Vector2.right;
-		cross = new Vector3 (0, 0, 0);
+		cross = Vector3.zero;
 		velocity = Vector2.zero;
 		angle = 0;
 		// Starting with the timer full makes the MovementAI call below pick a fresh random heading
@@ -126,7 +126,7 @@ public class Brain : MonoBehaviour
                 }
                 // An idle cat with no heading has its timer reset and gets an immediate new
                 // decision.
-                if (state == AIState.Idle && direction == new Vector2(0, 0))
+                if (state == AIState.Idle && direction == Vector2.zero)
                 {
                     movementDecisionTimer = 0;
                     MovementAI();
@@ -138,7 +138,7 @@ public class Brain : MonoBehaviour
         checkBoundries();
 
 
-        if (newDirection != new Vector2(0, 0))
+        if (newDirection != Vector2.zero)
         {
             if (!ownerCat.isAttacking || ownerCat.isRaging)
             {
@@ -168,8 +168,8 @@ public class Brain : MonoBehaviour
                     direction = Vector2.Lerp(direction, newDirection, Time.deltaTime);
                 }
             }
-            cross = Vector3.Cross(new Vector2(0, 1), direction);
-            angle = Vector2.Angle(new Vector2(0, 1), direction);
+            cross = Vector3.Cross(Vector2.up, direction);
+            angle = Vector2.Angle(Vector2.up, direction);
 
             // Converts the unsigned angle from up into a 0 to 360 range; for example, right gives
             // cross.z < 0, 90 becomes 270, then 630 after +360. Euler treats 630 as 270.

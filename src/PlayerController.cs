@@ -139,8 +139,8 @@ public class PlayerController : MonoBehaviour
         // Vector2s widen to z = 0, so cross.z equals lastDirection.y. A negative value moves the
         // angle into 180–360. For example, down (0,-1) gives 90, then 270, then 540 after the
         // offset, which is 180 degrees.
-        cross = Vector3.Cross(new Vector2(1f, 0f), lastDirection);
-        angle = Vector2.Angle(new Vector2(1f, 0f), lastDirection);
+        cross = Vector3.Cross(Vector2.right, lastDirection);
+        angle = Vector2.Angle(Vector2.right, lastDirection);
 
         if (cross.z < 0)
         {
@@ -149,8 +149,8 @@ public class PlayerController : MonoBehaviour
         }
         angle = angle + 270f;
 
-        crossArrow = Vector3.Cross(new Vector2(1f, 0f), arrowDirection);
-        angleArrow = Vector2.Angle(new Vector2(1f, 0f), arrowDirection);
+        crossArrow = Vector3.Cross(Vector2.right, arrowDirection);
+        angleArrow = Vector2.Angle(Vector2.right, arrowDirection);
         if (crossArrow.z < 0)
         {
             angleArrow = (360f - angleArrow);
