@@ -14,7 +14,7 @@ public class AIManager : MonoBehaviour
     private Cat nearestCat;
     private Vector3 nearestBoostPiece;
     private List<Transform> actives;
-    private float nearestDistance1;
+    private float nearestPieceDistance;
 
     // Use this for initialization
     void Awake()
@@ -124,13 +124,13 @@ public class AIManager : MonoBehaviour
         if (actives.Count > 0)
         {
             nearestBoostPiece = actives[0].position;
-            nearestDistance1 = Vector2.Distance(actives[0].position, catPosition);
+            nearestPieceDistance = Vector2.Distance(actives[0].position, catPosition);
             for (int i = 1; i < actives.Count; i++)
             {
-                if (Vector2.Distance(actives[i].position, catPosition) < nearestDistance1)
+                if (Vector2.Distance(actives[i].position, catPosition) < nearestPieceDistance)
                 {
                     nearestBoostPiece = actives[i].position;
-                    nearestDistance1 = Vector2.Distance(actives[i].position, catPosition);
+                    nearestPieceDistance = Vector2.Distance(actives[i].position, catPosition);
                 }
             }
         }

@@ -45,7 +45,7 @@ public class Brain : MonoBehaviour
     public Vector2 newDirection;
     public Vector2 lastDirection;
     public Vector2 velocity;
-    private Rigidbody rb2D;
+    private Rigidbody rb;
 
     private Vector3 cross;
 
@@ -54,7 +54,7 @@ public class Brain : MonoBehaviour
     void Awake()
     {
         ownerCat = GetComponent<Cat>();
-        rb2D = GetComponent<Rigidbody>();
+        rb = GetComponent<Rigidbody>();
         velocity = Vector2.zero;
         direction = Vector2.zero;
         lastDirection = Vector2.up;
@@ -220,7 +220,7 @@ public class Brain : MonoBehaviour
             }
         }
         // Velocity is always set, so a zero direction stops the cat.
-        rb2D.velocity = velocity;
+        rb.velocity = velocity;
 
         if (ownerCat.isSpinning)
         {

@@ -27,7 +27,7 @@ public class GameLoad : MonoBehaviour
     {
 
         StartCoroutine("LoadScene");//开启协同
-        SceneManager.sceneLoaded += loadedEve;
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private IEnumerator LoadScene()
@@ -66,14 +66,14 @@ public class GameLoad : MonoBehaviour
     /// 
     /// 主场景加载后取消监听
     /// 
-    static void loadedEve(Scene s, LoadSceneMode l)
+    static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
 
         // Unsubscribes only when the loaded scene is named "Main"; other scenes leave the handler
         // attached.
-        if (s.name == "Main")
+        if (scene.name == "Main")
         {
-            SceneManager.sceneLoaded -= loadedEve;
+            SceneManager.sceneLoaded -= OnSceneLoaded;
         }
     }
 }

@@ -5,7 +5,7 @@ public class Piece : MonoBehaviour
 
 	float timer = 0;
 	SpriteRenderer sprt;
-	Cat collidedNinja;
+	Cat collidedCat;
 	Rigidbody rgbd;
 
 
@@ -59,16 +59,16 @@ public class Piece : MonoBehaviour
 	{
         if (other.CompareTag("Cat"))
         {
-            collidedNinja = other.transform.parent.GetComponent<Cat>();
+            collidedCat = other.transform.parent.GetComponent<Cat>();
 
-			if (!collidedNinja.isDead)
+			if (!collidedCat.isDead)
 			{
                 // Pooled reuse runs no Awake, so the timer is cleared here, before the piece
                 // returns to the pool.
                 timer = 0;
-                collidedNinja.gainScore(0.1f);
-                collidedNinja.GainUltimateValue();
-                collidedNinja = null;
+                collidedCat.gainScore(0.1f);
+                collidedCat.GainUltimateValue();
+                collidedCat = null;
                 PoolManager.Instance.Despawn(gameObject);
             }
         } 

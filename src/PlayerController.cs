@@ -29,7 +29,7 @@ public class PlayerController : MonoBehaviour
 	float rotateSpeed = 5f;
 	public bool isStartingFromRevive = false;
 
-    Rigidbody rb2D;
+    Rigidbody rb;
 
     float angle = 0f;
     float angleArrow = 0f;
@@ -72,7 +72,7 @@ public class PlayerController : MonoBehaviour
 
     void Awake()
 	{
-        rb2D = GetComponent<Rigidbody>();
+        rb = GetComponent<Rigidbody>();
 
         if (Instance == null)
 		{
@@ -177,7 +177,7 @@ public class PlayerController : MonoBehaviour
         
 
         // Assigned every frame while alive, so any velocity set elsewhere lasts at most one frame.
-        rb2D.velocity = velocity;
+        rb.velocity = velocity;
 
         // Hands animate only with input, no push effect, no attack and canAttack set; otherwise
         // they are switched off. While spinning they are left as they are.

@@ -84,10 +84,10 @@ public class SocialPlatformsManager : MonoBehaviour {
     {
         if (IsAuthenticated)
         {
-            Social.ReportScore(score, scoreLeaderboardID, (bool a) =>
+            Social.ReportScore(score, scoreLeaderboardID, (bool success) =>
             {
                 if (callback != null)
-                    callback(a);
+                    callback(success);
             });
         }
         else if (callback != null)
@@ -98,10 +98,10 @@ public class SocialPlatformsManager : MonoBehaviour {
     {
         if (IsAuthenticated)
         {
-            Social.ReportScore(surviveTime, surviveTimeLeaderboardID, (bool a) =>
+            Social.ReportScore(surviveTime, surviveTimeLeaderboardID, (bool success) =>
             {
                 if (callback != null)
-                    callback(a);
+                    callback(success);
             });
         }
         else if (callback != null)
@@ -112,10 +112,10 @@ public class SocialPlatformsManager : MonoBehaviour {
     {
         if (IsAuthenticated)
         {
-            Social.ReportScore(killCount, killCountboardID, (bool a) =>
+            Social.ReportScore(killCount, killCountboardID, (bool success) =>
             {
                 if (callback != null)
-                    callback(a);
+                    callback(success);
             });
         }
         else if (callback != null)
@@ -126,10 +126,10 @@ public class SocialPlatformsManager : MonoBehaviour {
     {
         if (IsAuthenticated)
         {
-            Social.ReportScore(maxCombo, maxComboboardID, (bool a) =>
+            Social.ReportScore(maxCombo, maxComboboardID, (bool success) =>
             {
                 if (callback != null)
-                    callback(a);
+                    callback(success);
             });
         }
         else if (callback != null)
